@@ -14,7 +14,7 @@ namespace SelfUpdaterLib
             Log.Level = LogLevel.ERROR | LogLevel.WARNING | LogLevel.INFO;
 
             string debug = IniUtils.ReadValue("Boot Control", "EnableDebug", urlIniFile);
-            if (debug.ToLower().CompareTo("Yes".ToLower()) == 0)
+            if (debug.ToLower().CompareTo("yes") == 0)
             {
                 Log.Level = Log.Level | LogLevel.DEBUG;
             }
